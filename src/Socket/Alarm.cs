@@ -1,0 +1,104 @@
+using System;
+using System.Net.Sockets;
+using System.Net;
+using System.Text;
+using System.Windows.Forms;
+using System.Threading;
+using Bramelia.Config;
+using System.Diagnostics;
+
+namespace Bramelia.Socket
+{
+    /// <summary>
+    /// 使用UdpClient类通信
+    /// </summary>
+    public class Alarm
+    {
+        /// <summary>
+        /// All of these statics are initialized once, when the class is first used. Editing the
+        /// settings file afterwards does not change the alarm target until the process restarts.
+        /// </summary>
+        private static UdpClient udpcSend = null;
+        private static ModuleSettings setting = ModuleConfig.GetSettings();
+        private static string alarmIP = setting.AlarmIP;
+        private static string alarmPort = setting.AlarmPort;
+        private static string localIP = setting.LocalIP;
+
+        /// <summary>
+        /// Parses the endpoints on the calling thread so that bad settings fail early, then sends
+        /// on a new thread. Every exception is swallowed, so the caller gets no signal when an
+        /// alarm was not sent.
+        /// </summary>
+        public static void SendAlarm(string cmd)
+        {
+            try
+            {
+                byte[] buf = System.Text.Encoding.Unicode.GetBytes(cmd);
+                IPEndPoint setAlarm = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
+                byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
+                // Port 0 lets the OS pick the local port. Only the local address is fixed.
+                IPEndPoint setLocal = new IPEndPoint(IPAddress.Parse(localIP), 0);
+                // The shared client is replaced on each call. Two sends close together can make
+                // the first thread send on, and close, the second one's client.
+                udpcSend = new UdpClient(setLocal);
+                Thread task = new Thread(new ParameterizedThreadStart(SendMessage));
+                task.Start(cmd);
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+        private static void SendMessage(object obj)
+        {
+            try
+            {
+                string cmd = (string)obj;
+                byte[] buf = System.Text.Encoding.Unicode.GetBytes(cmd);
+                IPEndPoint setAlarm = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
+                byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
+                udpcSend.Send(sendbuf, sendbuf.Length, setAlarm);       //发送数据
+                udpcSend.Close();
+
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+        /// <summary>
+        /// Turns hex text into bytes, two characters per byte. For example, "A10F" gives {0xA1,
+        /// 0x0F}. An odd trailing character is dropped, and a non-hex pair returns null, which then
+        /// makes Send throw.
+        /// </summary>
+        private static byte[] toByteByStr(string str)
+        {
+            try
+            {
+                byte[] strbyte = new byte[str.Length / 2];
+                int tempc;
+                for (int i = 0; i < strbyte.Length; i++)
+                {
+                    tempc = System.Convert.ToInt32(str.Substring(i * 2, 2), 16);
+                    strbyte[i] = (byte)tempc;
+                }
+                return strbyte;
+            }
+            catch (Exception)
+            { return null; }
+
+        }
+        public static string path()
+        {
+            string path = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+            // Keeps the trailing backslash. For example, C:\app\x.exe gives C:\app\.
+            return path.Substring(0, path.LastIndexOf("\\") + 1);
+
+        }
+        public static String testPath() 
+        {
+            string path = setting.AlarmIP;
+            return path;
+        }
+    }
+}
