@@ -18,7 +18,6 @@ namespace Bramelia.Socket
         /// All of these statics are initialized once, when the class is first used. Editing the
         /// settings file afterwards does not change the alarm target until the process restarts.
         /// </summary>
-        private static UdpClient udpcSend = null;
         private static ModuleSettings setting = ModuleConfig.GetSettings();
         private static string alarmIP = setting.AlarmIP;
         private static string alarmPort = setting.AlarmPort;
@@ -38,11 +37,9 @@ namespace Bramelia.Socket
                 byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
                 // Port 0 lets the OS pick the local port. Only the local address is fixed.
                 IPEndPoint setLocal = new IPEndPoint(IPAddress.Parse(localIP), 0);
-                // The shared client is replaced on each call. Two sends close together can make
-                // the first thread send on, and close, the second one's client.
-                udpcSend = new UdpClient(setLocal);
+                UdpClient udpcSend = new UdpClient(setLocal);
                 Thread task = new Thread(new ParameterizedThreadStart(SendMessage));
-                task.Start(cmd);
+                task.Start(new object[] { cmd, udpcSend });
             }
             catch (Exception ex)
             {
@@ -53,7 +50,8 @@ namespace Bramelia.Socket
         {
             try
             {
-                string cmd = (string)obj;
+                string cmd = (string)((object[])obj)[0];
+                UdpClient udpcSend = (UdpClient)((object[])obj)[1];
                 byte[] buf = System.Text.Encoding.Unicode.GetBytes(cmd);
                 IPEndPoint setAlarm = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
                 byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
