@@ -26,4 +26,8 @@ SQL
 mysql -uroot bramelia_test < src/ayreport.sql
 
 dotnet build Bramelia.slnx
+mono stubs/SqlServerStandIn/bin/Debug/net48/SqlServerStandIn.exe 14330 \
+  "Server=127.0.0.1;Database=bramelia_test;Uid=bramelia;Pwd=bramelia;SslMode=Disabled" &
+pids="$! $pids"
+for i in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 1; done
 xvfb-run -a mono "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll
