@@ -31,3 +31,5 @@ mono stubs/SqlServerStandIn/bin/Debug/net48/SqlServerStandIn.exe 14330 \
 pids="$! $pids"
 for i in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null && break; sleep 1; done
 xvfb-run -a mono "$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/Tests.dll
+echo "== example (README): prints the tables of bramelia_test"
+(cd example/bin/Debug/net48 && mono Example.exe)
