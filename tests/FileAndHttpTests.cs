@@ -98,7 +98,11 @@ namespace Bramelia.Tests
         [Fact]
         public void UriExistsIsFalseOn404()
         {
-            Assert.True(FileOperts.UriExists(url + "here"));
+            // More probes than the connection limit: each must release its connection.
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.True(FileOperts.UriExists(url + "here"));
+            }
             Assert.False(FileOperts.UriExists(url + "missing"));
         }
     }

@@ -22,7 +22,7 @@ namespace Bramelia.Utils
             {
                 //这里将指定的文件上传到指定地址，返回服务器响应
                 byte[] responseArray = wc.UploadFile(uriAddress, "POST", filePath);
-                string txtResult = Encoding.ASCII.GetString(responseArray);
+                string txtResult = Encoding.UTF8.GetString(responseArray);
                 //代表UploadFile()上传成功结束  
                 return txtResult;
             }
@@ -40,7 +40,7 @@ namespace Bramelia.Utils
                 WebClient wc = new WebClient();
                 // Only a WebException counts as "not found". Other exceptions, such as a malformed
                 // URL, reach the caller.
-                wc.OpenRead(url);
+                wc.OpenRead(url).Close();
                 return true;
             }
             catch (WebException)
