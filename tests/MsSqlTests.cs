@@ -58,7 +58,9 @@ namespace Bramelia.Tests
         {
             Assert.Equal("one", db.ReturnFieldByMsSql("select name from t_item where id=1", "name", Cn()));
             Assert.Equal("0", db.ReturnFieldByMsSql("select name from t_item where id=9", "name", Cn()));
-            Assert.True(db.CkeckRdByMsSql("select id from t_item where id=2", Cn()));
+            SqlConnection cn = Cn();
+            Assert.True(db.CkeckRdByMsSql("select id from t_item where id=2", cn));
+            Assert.Equal(ConnectionState.Closed, cn.State);
             Assert.False(db.CkeckRdByMsSql("select id from t_item where id=9", Cn()));
         }
 
@@ -88,9 +90,12 @@ namespace Bramelia.Tests
             form.Controls.Add(dgv);
             form.Controls.Add(box);
             db.DisPlayRdSql("select id, name from t_item order by id", dgv, Cn());
+            // A statement with no result set leaves the grid and the combo box as they were.
+            db.DisPlayRdSql("update t_item set sck=sck", dgv, Cn());
             Assert.Equal("two", dgv.Rows[1].Cells["name"].Value);
 
             db.AddComBoxSql("select id, name from t_item order by id", "id", "name", box, Cn());
+            db.AddComBoxSql("update t_item set sck=sck", "id", "name", box, Cn());
             Assert.Equal(3, box.Items.Count);
             Assert.Equal("请选择", box.GetItemText(box.Items[0]));
 

@@ -71,14 +71,18 @@ namespace Bramelia.Tests
         {
             Assert.Equal("one", db.ReturnFieldByMySql("select name from t_item where id=1", "name", Cn()));
             Assert.Equal("0", db.ReturnFieldByMySql("select name from t_item where id=9", "name", Cn()));
-            Assert.True(db.CkeckRdByMySql("select id from t_item where id=2", Cn()));
+            MySqlConnection cn = Cn();
+            Assert.True(db.CkeckRdByMySql("select id from t_item where id=2", cn));
+            Assert.Equal(ConnectionState.Closed, cn.State);
             Assert.False(db.CkeckRdByMySql("select id from t_item where id=9", Cn()));
         }
 
         [Fact]
         public void ProceduresGiveRowsAndOutputs()
         {
-            Assert.Equal("IN-2", db.ReturnBillNoByMySql("p_billno", "IN", Cn()));
+            MySqlConnection cn = Cn();
+            Assert.Equal("IN-2", db.ReturnBillNoByMySql("p_billno", "IN", cn));
+            Assert.Equal(ConnectionState.Closed, cn.State);
 
             MySqlParameter total = new MySqlParameter("@total", MySqlDbType.Int32);
             total.Direction = ParameterDirection.Output;
@@ -102,7 +106,12 @@ namespace Bramelia.Tests
             db.DisPlayRd("select id, name from t_item order by id", dgv, Cn());
             Assert.Equal("two", dgv.Rows[1].Cells["name"].Value);
 
+            // A failing query, or one with no result set, leaves the grid and the combo box as they were.
+            db.DisPlayRd("select id from no_such_table", dgv, Cn());
+            Assert.Equal("two", dgv.Rows[1].Cells["name"].Value);
             db.AddComBox("select id, name from t_item order by id", "id", "name", box, Cn());
+            db.AddComBox("select id from no_such_table", "id", "name", box, Cn());
+            db.AddComBox("update t_item set sck=sck", "id", "name", box, Cn());
             Assert.Equal(3, box.Items.Count);
             Assert.Equal("请选择", box.GetItemText(box.Items[0]));
             Assert.Equal("0", ((DataRowView)box.Items[0])["id"].ToString());

@@ -37,13 +37,13 @@ namespace Bramelia.Utils
                 _ad.Fill(ds);
                 if (ds.Tables.Count == 0)
                 {
-                    // An empty result set returns null, and a caught exception returns an empty
-                    // DataSet. Callers must handle both.
+                    // No result set and a caught exception both return null.
                     return null;
                 }
             }
             catch (Exception)
             {
+                ds = null;
                 _ad.Dispose();
                 tcon.Close();
             }
@@ -56,8 +56,8 @@ namespace Bramelia.Utils
         }
 
         /// <summary>
-        /// Errors are shown in a message box and an empty DataSet is returned. Returning null
-        /// happens only when no tables are filled.
+        /// Errors are shown in a message box and null is returned, as it is when no tables are
+        /// filled.
         /// </summary>
         public DataSet ReturnSqlDS(string _sql, SqlConnection tcon)
         {
@@ -77,6 +77,7 @@ namespace Bramelia.Utils
             catch(Exception e)
             {
                 ShowMsg("异常信息为："+e.ToString());
+                ds = null;
             }
             finally
             {
@@ -452,10 +453,13 @@ namespace Bramelia.Utils
             finally
             {
                 _cmd.Dispose();
+                tcon.Close();
             }
-            // This read runs even after an execution error. The output value is then unset, and
-            // the result is whatever ToString gives for it.
-            vbillno = _billno.Value.ToString();
+            // After an execution error the output value is unset, and "000" is returned.
+            if (_billno.Value != null)
+            {
+                vbillno = _billno.Value.ToString();
+            }
             return vbillno;
         }
 
@@ -600,6 +604,8 @@ namespace Bramelia.Utils
                 {
                     rd.Close();
                 }
+                _cmd.Dispose();
+                tcon.Close();
             }
             return isTheRd;
         }
@@ -640,6 +646,8 @@ namespace Bramelia.Utils
                 {
                     rd.Close();
                 }
+                _cmd.Dispose();
+                tcon.Close();
             }
             return isTheRd;
         }
@@ -704,9 +712,11 @@ namespace Bramelia.Utils
         {
             DataSet _ds = new DataSet();
             _ds = this.ReturnSqlDS(_sql, tcon);
-            // A null DataSet from ReturnSqlDS (no tables) throws here. An error leaves an empty
-            // DataSet, and Tables[0] then throws.
-            dv.DataSource = _ds.Tables[0];
+            // The grid is left unchanged when the query returns no tables or fails.
+            if (_ds != null)
+            {
+                dv.DataSource = _ds.Tables[0];
+            }
         }
         /// <summary>  
         /// 装载控件  --mysql
@@ -722,6 +732,11 @@ namespace Bramelia.Utils
             CBox.ValueMember = vValue;
             DataSet _ds = new DataSet();
             _ds = ReturnDS(_sql, tcon);
+            // The combo box is left unchanged when the query returns no tables or fails.
+            if (_ds == null)
+            {
+                return;
+            }
             // A placeholder row with value "0" is put at index 0 so the list starts with a "please
             // select" entry. Real rows therefore should not use "0" as their value.
             DataRow dr = _ds.Tables[0].NewRow();
@@ -744,6 +759,10 @@ namespace Bramelia.Utils
             CBox.ValueMember = vValue;
             DataSet _ds = new DataSet();
             _ds = ReturnSqlDS(_sql, tcon);
+            if (_ds == null)
+            {
+                return;
+            }
             DataRow dr = _ds.Tables[0].NewRow();
             dr[vTxt] = "请选择";
             dr[vValue] = "0";
