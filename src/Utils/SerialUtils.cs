@@ -19,9 +19,7 @@ namespace Bramelia.Utils
             String result = "";
             if (isPortOpen == false)
             {
-                // Each time the port is opened, another DataReceived subscription is attached, so
-                // reopening the same SerialPort makes the handler run once more per received
-                // chunk.
+                // The DataReceived handler is attached once, however often the port is reopened.
                 SerialUtils.SetPortPortPropertyEnent(sp, sp_DataReceived);
                 try
                 {
@@ -66,7 +64,8 @@ namespace Bramelia.Utils
             // handler must cope with partial messages.
             serialPort.RtsEnable = true;
             serialPort.ReceivedBytesThreshold = 1;
-            serialPort.DataReceived += new SerialDataReceivedEventHandler(sport_DataReceived.Invoke);
+            serialPort.DataReceived -= sport_DataReceived;
+            serialPort.DataReceived += sport_DataReceived;
         }
 
 
