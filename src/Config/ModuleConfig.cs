@@ -535,10 +535,14 @@ namespace Bramelia.Config
                 // FileMode.Open never creates the file, so a missing file raises
                 // FileNotFoundException, which is the only case handled below.
                 FileStream fs = new FileStream(filePath, FileMode.Open);
-                data = (ModuleSettings)xs.Deserialize(fs);
-                // The stream is closed only on success. If deserializing throws, the handle is
-                // left for the finalizer.
-                fs.Close();
+                try
+                {
+                    data = (ModuleSettings)xs.Deserialize(fs);
+                }
+                finally
+                {
+                    fs.Close();
+                }
             }
             catch (FileNotFoundException)
             {

@@ -48,20 +48,23 @@ namespace Bramelia.Socket
         }
         private static void SendMessage(object obj)
         {
+            UdpClient udpcSend = (UdpClient)((object[])obj)[1];
             try
             {
                 string cmd = (string)((object[])obj)[0];
-                UdpClient udpcSend = (UdpClient)((object[])obj)[1];
                 byte[] buf = System.Text.Encoding.Unicode.GetBytes(cmd);
                 IPEndPoint setAlarm = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
                 byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
                 udpcSend.Send(sendbuf, sendbuf.Length, setAlarm);       //发送数据
-                udpcSend.Close();
 
             }
             catch (Exception ex)
             {
 
+            }
+            finally
+            {
+                udpcSend.Close();
             }
         }
         /// <summary>
