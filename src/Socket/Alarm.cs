@@ -32,16 +32,14 @@ namespace Bramelia.Socket
         {
             try
             {
-                byte[] buf = System.Text.Encoding.Unicode.GetBytes(cmd);
-                IPEndPoint setAlarm = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
-                byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
+                IPEndPoint alarmEndPoint = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
                 // Port 0 lets the OS pick the local port. Only the local address is fixed.
-                IPEndPoint setLocal = new IPEndPoint(IPAddress.Parse(localIP), 0);
-                UdpClient udpcSend = new UdpClient(setLocal);
+                IPEndPoint localEndPoint = new IPEndPoint(IPAddress.Parse(localIP), 0);
+                UdpClient udpcSend = new UdpClient(localEndPoint);
                 Thread task = new Thread(new ParameterizedThreadStart(SendMessage));
                 task.Start(new object[] { cmd, udpcSend });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -52,13 +50,12 @@ namespace Bramelia.Socket
             try
             {
                 string cmd = (string)((object[])obj)[0];
-                byte[] buf = System.Text.Encoding.Unicode.GetBytes(cmd);
-                IPEndPoint setAlarm = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
-                byte[] sendbuf = toByteByStr(cmd); ;   //待发送的数据 
-                udpcSend.Send(sendbuf, sendbuf.Length, setAlarm);       //发送数据
+                IPEndPoint alarmEndPoint = new IPEndPoint(IPAddress.Parse(alarmIP), int.Parse(alarmPort.Trim()));
+                byte[] sendbuf = toByteByStr(cmd);   //待发送的数据 
+                udpcSend.Send(sendbuf, sendbuf.Length, alarmEndPoint);       //发送数据
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -77,11 +74,9 @@ namespace Bramelia.Socket
             try
             {
                 byte[] strbyte = new byte[str.Length / 2];
-                int tempc;
                 for (int i = 0; i < strbyte.Length; i++)
                 {
-                    tempc = System.Convert.ToInt32(str.Substring(i * 2, 2), 16);
-                    strbyte[i] = (byte)tempc;
+                    strbyte[i] = (byte)System.Convert.ToInt32(str.Substring(i * 2, 2), 16);
                 }
                 return strbyte;
             }
@@ -98,8 +93,7 @@ namespace Bramelia.Socket
         }
         public static String testPath() 
         {
-            string path = setting.AlarmIP;
-            return path;
+            return setting.AlarmIP;
         }
     }
 }
