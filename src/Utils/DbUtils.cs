@@ -138,8 +138,7 @@ namespace Bramelia.Utils
         /// <returns></returns>
         public MySqlConnection Con(string strCon)
         {
-            MySqlConnection Mcon = new MySqlConnection(strCon);
-            return Mcon;
+            return new MySqlConnection(strCon);
         }
 
         /// <summary>
@@ -149,8 +148,7 @@ namespace Bramelia.Utils
         /// <returns></returns>
         public SqlConnection SqlCon(string strCon)
         {
-            SqlConnection Mcon = new SqlConnection(strCon);
-            return Mcon;
+            return new SqlConnection(strCon);
         }
 
         /// <summary>
@@ -671,10 +669,9 @@ namespace Bramelia.Utils
                 return false;
             else
             {
-                string str1 = str;
-                for (int i = 0; i < str1.Length; i++)
+                for (int i = 0; i < str.Length; i++)
                 {
-                    char ch = str1[i];
+                    char ch = str[i];
                     // Char.IsNumber also accepts non-ASCII digits and numeric characters such as
                     // superscripts, so this is not limited to 0-9.
                     if (!Char.IsNumber(ch))
@@ -694,8 +691,7 @@ namespace Bramelia.Utils
         /// <param name="tcon"></param>
         public void DisPlayRd(string _sql, DataGridView dv, MySqlConnection tcon)
         {
-            DataSet _ds = new DataSet();
-            _ds = this.ReturnDS(_sql, tcon);
+            DataSet _ds = this.ReturnDS(_sql, tcon);
             // The grid is left unchanged when the query returns no tables or fails.
             if (_ds != null)
             {
@@ -710,8 +706,7 @@ namespace Bramelia.Utils
         /// <param name="tcon"></param>
         public void DisPlayRdSql(string _sql, DataGridView dv, SqlConnection tcon)
         {
-            DataSet _ds = new DataSet();
-            _ds = this.ReturnSqlDS(_sql, tcon);
+            DataSet _ds = this.ReturnSqlDS(_sql, tcon);
             // The grid is left unchanged when the query returns no tables or fails.
             if (_ds != null)
             {
@@ -730,8 +725,7 @@ namespace Bramelia.Utils
         {
             CBox.DisplayMember = vTxt;
             CBox.ValueMember = vValue;
-            DataSet _ds = new DataSet();
-            _ds = ReturnDS(_sql, tcon);
+            DataSet _ds = ReturnDS(_sql, tcon);
             // The combo box is left unchanged when the query returns no tables or fails.
             if (_ds == null)
             {
@@ -757,8 +751,7 @@ namespace Bramelia.Utils
         {
             CBox.DisplayMember = vTxt;
             CBox.ValueMember = vValue;
-            DataSet _ds = new DataSet();
-            _ds = ReturnSqlDS(_sql, tcon);
+            DataSet _ds = ReturnSqlDS(_sql, tcon);
             if (_ds == null)
             {
                 return;
@@ -858,10 +851,6 @@ namespace Bramelia.Utils
             catch (Exception ex)
             {
                 this.ShowMsg("执行存储过程失败,错误信息:" + ex.ToString());
-            }
-            finally
-            {
-
             }
             return dt;
         }
