@@ -59,7 +59,7 @@ namespace Bramelia.Utils
         public static void SetPortPortPropertyEnent(SerialPort serialPort, SerialDataReceivedEventHandler sport_DataReceived)
         {
             //串口异步操作
-            serialPort.ReadTimeout = -1;
+            serialPort.ReadTimeout = SerialPort.InfiniteTimeout;
             // ReceivedBytesThreshold of 1 raises DataReceived for every arriving byte, so the
             // handler must cope with partial messages.
             serialPort.RtsEnable = true;
@@ -82,17 +82,17 @@ namespace Bramelia.Utils
             {
                 // Spaces are removed before hex parsing, so "A0 04 01" and "A004 01" give the same
                 // bytes. Any failure while parsing or writing returns false instead of throwing.
-                byte[] Number = UtilTools.HexStrTobyte(cmd.Replace(" ", ""));//16进制字符串转为byte;
-                byte[] Tempno = new byte[6];//报文长度固定
-                Tempno[0] = 0xA0;//起始
-                Tempno[1] = 0x04;//长度
-                Tempno[2] = 0x01;//设备地址
-                Tempno[3] = 0x89;//类型
-                Tempno[4] = 0x01;//1为开
-                Tempno[5] = 0xD1;//结束
+                byte[] cmdBytes = UtilTools.HexStrTobyte(cmd.Replace(" ", ""));//16进制字符串转为byte;
+                byte[] fixedFrame = new byte[6];//报文长度固定
+                fixedFrame[0] = 0xA0;//起始
+                fixedFrame[1] = 0x04;//长度
+                fixedFrame[2] = 0x01;//设备地址
+                fixedFrame[3] = 0x89;//类型
+                fixedFrame[4] = 0x01;//1为开
+                fixedFrame[5] = 0xD1;//结束
                 // Only the bytes parsed from cmd are written. The fixed six-byte frame built above
                 // is not sent.
-                port.Write(Number, 0, Number.Length);
+                port.Write(cmdBytes, 0, cmdBytes.Length);
                 port.DiscardOutBuffer();//清空发送缓冲区
                 result = true;
             }
@@ -112,12 +112,10 @@ namespace Bramelia.Utils
         /// <returns></returns>
         public static bool sendCmdByTxt(string cmd, SerialPort serialPort)
         {
-            bool iResult = false;
             // Text is first UTF-8 encoded and then turned into a hex string, because sendCMD takes
             // hex input. For example, "AB" becomes the bytes 0x41 0x42.
             string byteStr = UtilTools.byteToHexStr(System.Text.Encoding.UTF8.GetBytes(cmd));
-            iResult = sendCMD(byteStr, serialPort);
-            return iResult;
+            return sendCMD(byteStr, serialPort);
         }
     }
 }
