@@ -570,8 +570,7 @@ namespace Bramelia.Config
         {
             // Returns null when the key is missing from the app configuration, and the FileStream
             // constructors then throw.
-            string file = ConfigurationManager.AppSettings["ConfigFile"];
-            return file;
+            return ConfigurationManager.AppSettings["ConfigFile"];
         }
     }
 }

@@ -130,14 +130,14 @@ namespace Bramelia.Utils
                 {
                     sw.WriteLine(txt);
                 }
-                Int64 fileLenth = 0;
+                Int64 fileLength = 0;
                 using (FileStream fsread = System.IO.File.OpenRead(path))
                 {
-                    fileLenth = fsread.Length;
+                    fileLength = fsread.Length;
                 }
                 // 2097152 bytes is 2 × 1024 × 1024, that is 2 MB. Past this size the whole log is
                 // removed, not trimmed.
-                if (fileLenth > 2097152)
+                if (fileLength > 2097152)
                 {
                     File.Delete(path);
                 }
